@@ -7,6 +7,7 @@ using MegaCrit.Sts2.Core.Animation;
 using MegaCrit.Sts2.Core.Bindings.MegaSpine;
 using MegaCrit.Sts2.Core.Modding;
 using MegaCrit.Sts2.Core.Models.Characters;
+using MegaCrit.Sts2.Core.Nodes.Rooms;
 
 ModManifest manifest = ModManager.LoadMod(AppContext.BaseDirectory);
 Console.WriteLine($"Loaded mod {manifest.Id}");
@@ -40,6 +41,22 @@ animator.SetTrigger("Dead");
 PrintSpine("Dead", visuals);
 animator.OnAnimationCompleted();
 PrintSpine("die completed", visuals);
+
+Console.WriteLine("Combat background:");
+var tree = new SceneTree();
+tree.Root.Size = new Vector2I(1920, 1080);
+var room = new NCombatRoom();
+tree.Root.AddChild(room);
+PrintBackground();
+tree.Root.Size = new Vector2I(2560, 1080);
+PrintBackground();
+tree.Root.Size = new Vector2I(3840, 1080);
+PrintBackground();
+
+void PrintBackground()
+{
+    Console.WriteLine($"  window {tree.Root.Size}: BgContainer scale {room.GetNodeOrNull<Control>("%BgContainer")!.Scale}, background scale {room.Background!.Scale}");
+}
 
 static void PrintSpine(string step, SpineSprite sprite)
 {
