@@ -8,6 +8,7 @@ using MegaCrit.Sts2.Core.Bindings.MegaSpine;
 using MegaCrit.Sts2.Core.Modding;
 using MegaCrit.Sts2.Core.Models.Characters;
 using MegaCrit.Sts2.Core.Nodes.Rooms;
+using MegaCrit.Sts2.Core.Nodes.Screens.Shops;
 
 ModManifest manifest = ModManager.LoadMod(AppContext.BaseDirectory);
 Console.WriteLine($"Loaded mod {manifest.Id}");
@@ -52,6 +53,13 @@ tree.Root.Size = new Vector2I(2560, 1080);
 PrintBackground();
 tree.Root.Size = new Vector2I(3840, 1080);
 PrintBackground();
+
+Console.WriteLine("Merchant:");
+var merchant = new NMerchantCharacter(booba);
+tree.Root.AddChild(merchant);
+SpineSprite merchantSprite = merchant.GetNodeOrNull<SpineSprite>("SpineSprite")!;
+Console.WriteLine($"  scale {merchantSprite.Scale}, position {merchantSprite.Position}, animation {merchantSprite.GetAnimationState()!.CurrentAnimation}");
+Console.WriteLine($"  HeadBoneNode left: {merchantSprite.GetNodeOrNull<Node>("HeadBoneNode") != null}");
 
 void PrintBackground()
 {
