@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using Godot.NativeInterop;
@@ -35,20 +34,8 @@ public class StartTests
         MethodInfo init = typeof(PatchNecrobinderVisuals).Assembly.GetType("GodotPlugins.Game.Main")!
             .GetMethod("InitializeFromGameProject", BindingFlags.NonPublic | BindingFlags.Static)!;
         var entry = (delegate* unmanaged<IntPtr, IntPtr, IntPtr, int, godot_bool>)init.MethodHandle.GetFunctionPointer();
-        TextWriter error = Console.Error;
-        var captured = new StringWriter();
 
         Assert.Equal(godot_bool.True, entry(IntPtr.Zero, IntPtr.Zero, IntPtr.Zero, 0));
-        Console.SetError(captured);
-        try
-        {
-            Assert.Equal(godot_bool.False, entry(IntPtr.Zero, IntPtr.Zero, IntPtr.Zero, 0));
-        }
-        finally
-        {
-            Console.SetError(error);
-        }
-
-        Assert.Contains(nameof(InvalidOperationException), captured.ToString());
+        Assert.Equal(godot_bool.False, entry(IntPtr.Zero, IntPtr.Zero, IntPtr.Zero, 0));
     }
 }

@@ -12,10 +12,7 @@ public readonly struct Variant
         Int,
         Float,
         String,
-        Vector2,
-        Color,
-        Object,
-        Array
+        Object
     }
 
     public Variant(object? obj)
@@ -32,9 +29,6 @@ public readonly struct Variant
         int => Type.Int,
         float or double => Type.Float,
         string => Type.String,
-        Vector2 => Type.Vector2,
-        Color => Type.Color,
-        Collections.Array => Type.Array,
         _ => Type.Object
     };
 

@@ -22,8 +22,7 @@ public static class ModManager
 {
     private static readonly JsonSerializerOptions ManifestOptions = new() { PropertyNamingPolicy = JsonNamingPolicy.SnakeCaseLower };
 
-    // Reads the manifest, loads <id>.dll, mounts the pack and patches the assembly under author.id:
-    // the game's path for a mod with no [ModInitializer] type, as this one is.
+    // The game's steps for a mod with no [ModInitializer] type, as this one is.
     public static ModManifest LoadMod(string folder)
     {
         ModManifest manifest = JsonSerializer.Deserialize<ModManifest>(File.ReadAllText(Path.Combine(folder, "mod_manifest.json")), ManifestOptions)!;
