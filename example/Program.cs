@@ -1,12 +1,17 @@
 // The host's part: loads the mod from this program's output folder the way the game does, then plays each job once.
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using Godot;
 using HarmonyLib;
 using MegaCrit.Sts2.Core.Animation;
 using MegaCrit.Sts2.Core.Bindings.MegaSpine;
+using MegaCrit.Sts2.Core.Entities.Players;
 using MegaCrit.Sts2.Core.Modding;
 using MegaCrit.Sts2.Core.Models.Characters;
+using MegaCrit.Sts2.Core.Nodes.RestSite;
 using MegaCrit.Sts2.Core.Nodes.Rooms;
 using MegaCrit.Sts2.Core.Nodes.Screens.Shops;
 
@@ -60,6 +65,40 @@ tree.Root.AddChild(merchant);
 SpineSprite merchantSprite = merchant.GetNodeOrNull<SpineSprite>("SpineSprite")!;
 Console.WriteLine($"  scale {merchantSprite.Scale}, position {merchantSprite.Position}, animation {merchantSprite.GetAnimationState()!.CurrentAnimation}");
 Console.WriteLine($"  HeadBoneNode left: {merchantSprite.GetNodeOrNull<Node>("HeadBoneNode") != null}");
+
+Console.WriteLine("Rest site of the Necrobinder:");
+var restSite = new NRestSiteCharacter(new Player(necrobinder));
+tree.Root.AddChild(restSite);
+Console.WriteLine($"  Necro visible {restSite.GetNodeOrNull<CanvasItem>("Necro")!.Visible}, NecroFire visible {restSite.GetNodeOrNull<CanvasItem>("%NecroFire")!.Visible}");
+var artRoot = (Control)restSite.GetNodeOrNull<Control>("ControlRoot")!.GetChild(0);
+var viewport = artRoot.GetNodeOrNull<SubViewport>("BoobaViewport")!;
+Control viewRoot = viewport.GetNodeOrNull<Control>("BoobaViewRoot")!;
+Console.WriteLine($"  ControlRoot/{artRoot.Name}/{viewport.Name} size {viewport.Size}, transparent {viewport.TransparentBg}/{viewRoot.Name} scale {viewRoot.Scale}:");
+foreach (string layerName in new[] { "BoobaBaseLayer", "BoobaOverlayLayer", "BoobaGlowLayer" })
+{
+    TextureRect layer = viewRoot.GetNodeOrNull<TextureRect>(layerName)!;
+    Console.WriteLine($"    {layerName}: {layer.Texture!.ResourcePath}{ShaderText(layer.Material)}");
+}
+
+var overlayAnimator = viewRoot.GetNodeOrNull<AnimationPlayer>("BoobaOverlayAnimator")!;
+Animation sway = overlayAnimator.GetAnimationLibrary(string.Empty).GetAnimation(overlayAnimator.Autoplay);
+Console.WriteLine($"    BoobaOverlayAnimator: autoplay {overlayAnimator.Autoplay}, {sway.Length} s, {sway.LoopMode}, tracks {string.Join(", ", Enumerable.Range(0, sway.GetTrackCount()).Select(sway.TrackGetPath))}");
+TextureRect display = artRoot.GetNodeOrNull<TextureRect>("BoobaDisplay")!;
+Console.WriteLine($"  ControlRoot/{artRoot.Name}/{display.Name}: the viewport's texture {display.Texture == viewport.GetTexture()}{ShaderText(display.Material)}");
+
+Console.WriteLine("Flame off, then one frame of 0.3 s:");
+restSite.HideFlameGlow();
+tree.Process(0.3);
+var glow = (ShaderMaterial)viewRoot.GetNodeOrNull<TextureRect>("BoobaGlowLayer")!.Material!;
+Console.WriteLine($"  base modulate {viewRoot.GetNodeOrNull<TextureRect>("BoobaBaseLayer")!.Modulate}, layer_brightness {glow.GetShaderParameter("layer_brightness")}, pulse_amount {glow.GetShaderParameter("pulse_amount")}");
+
+// The material's shader and the value of each uniform that its file declares.
+static string ShaderText(Material? material)
+{
+    if (material is not ShaderMaterial { Shader: { } shader } shaderMaterial) return string.Empty;
+    IEnumerable<string> uniforms = Regex.Matches(shader.Code, @"uniform \w+ (\w+)").Select(match => match.Groups[1].Value);
+    return $", {shader.ResourcePath} with {string.Join(", ", uniforms.Select(name => $"{name} {shaderMaterial.GetShaderParameter(name)}"))}";
+}
 
 void PrintBackground()
 {

@@ -25,6 +25,8 @@ public class Node : GodotObject
 
     public Node GetChild(int idx) => _children[idx];
 
+    public int GetChildCount() => _children.Count;
+
     public T? GetNodeOrNull<T>(string path) where T : class
     {
         Node? node = this;
