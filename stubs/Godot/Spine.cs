@@ -48,7 +48,7 @@ public class SpineSkeleton : GodotObject
     public SpineSkeleton(SpineSkeletonDataResource data)
     {
         _data = data;
-        _skin = new SpineSkin(data.SkinEntries.Select(entry => new SpineSkinEntry(entry.SlotIndex, entry.Attachment)));
+        _skin = new SpineSkin(data.SkinEntries);
         _slots.AddRange(data.SlotNames.Select(_ => (Variant)new SpineSlot()));
     }
 
@@ -63,9 +63,9 @@ public class SpineSkin : GodotObject
 {
     private readonly Collections.Array _attachments = [];
 
-    public SpineSkin(IEnumerable<SpineSkinEntry> entries)
+    public SpineSkin(IEnumerable<(int SlotIndex, string? Attachment)> entries)
     {
-        _attachments.AddRange(entries.Select(entry => (Variant)entry));
+        _attachments.AddRange(entries.Select(entry => (Variant)new SpineSkinEntry(entry.SlotIndex, entry.Attachment)));
     }
 
     public Collections.Array GetAttachments() => _attachments;
