@@ -49,17 +49,17 @@ public static class PatchNecrobinderVisuals
                 var targetAttachments = targetSkin.Call("get_attachments").As<Godot.Collections.Array>();
                 if (targetAttachments != null)
                 {
-                    foreach (var attachmentVariant in targetAttachments)
+                    foreach (var entryVariant in targetAttachments)
                     {
-                        var attachmentObj = attachmentVariant.As<GodotObject>();
-                        if (attachmentObj == null) continue;
-                        int slotIndex = attachmentObj.Call("get_slot_index").AsInt32();
-                        var attachmentVariantObj = attachmentObj.Call("get_attachment");
-                        if (attachmentVariantObj.VariantType == Variant.Type.Nil) continue;
+                        var entry = entryVariant.As<GodotObject>();
+                        if (entry == null) continue;
+                        int slotIndex = entry.Call("get_slot_index").AsInt32();
+                        var attachment = entry.Call("get_attachment");
+                        if (attachment.VariantType == Variant.Type.Nil) continue;
                         if (slotIndex < slots.Count)
                         {
                             var targetSlot = slots[slotIndex].As<GodotObject>();
-                            targetSlot?.Call("set_attachment", attachmentVariantObj);
+                            targetSlot?.Call("set_attachment", attachment);
                         }
                     }
                 }
