@@ -13,15 +13,15 @@ public static class PatchNecrobinderVisuals
     public static void Postfix(CharacterModel __instance, ref NCreatureVisuals __result)
     {
         if (__instance is not Necrobinder) return;
-        if (__result == null || !GodotObject.IsInstanceValid(__result)) { GD.PrintErr($"[SELROVIK] ERROR: combat visuals are null or invalid"); return; }
+        if (__result == null || !GodotObject.IsInstanceValid(__result)) { GD.PrintErr("[SELROVIK] ERROR: combat visuals are null or invalid"); return; }
 
         ApplyConfiguredMsaa(__result);
 
         var visualsNode = __result.GetNodeOrNull<Node>("%Visuals");
-        if (visualsNode == null || !GodotObject.IsInstanceValid(visualsNode)) { GD.PrintErr($"[SELROVIK] ERROR: %Visuals node not found"); return; }
+        if (visualsNode == null || !GodotObject.IsInstanceValid(visualsNode)) { GD.PrintErr("[SELROVIK] ERROR: %Visuals node not found"); return; }
 
         var resource = ResourceLoader.Load<Resource>("res://animations/characters/necrobinder/necrobinder_skel_data.tres", cacheMode: ResourceLoader.CacheMode.Reuse);
-        if (resource == null) { GD.PrintErr($"[SELROVIK] ERROR: Failed to load necrobinder_skel_data.tres"); return; }
+        if (resource == null) { GD.PrintErr("[SELROVIK] ERROR: Failed to load necrobinder_skel_data.tres"); return; }
 
         visualsNode.Set("skeleton_data_res", resource);
 

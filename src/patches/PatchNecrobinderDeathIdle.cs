@@ -59,13 +59,12 @@ public static class PatchNecrobinderDeathIdle
     {
         var anyState = AnyStateField?.GetValue(animator) as AnimState;
         if (BranchedStatesField?.GetValue(anyState) is not IDictionary branchedStates ||
-            !branchedStates.Contains((DeathTrigger)))
+            !branchedStates.Contains(DeathTrigger))
         {
             yield break;
         }
 
-        object? triggerState = branchedStates[DeathTrigger];
-        if (triggerState is not IList deathBranches)
+        if (branchedStates[DeathTrigger] is not IList deathBranches)
         {
             yield break;
         }
@@ -74,8 +73,7 @@ public static class PatchNecrobinderDeathIdle
         {
             if (branch == null) continue;
             FieldInfo? branchStateField = branch.GetType().GetField("state", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            triggerState = branchStateField?.GetValue(branch);
-            if (triggerState is not AnimState deathState || deathState.Id != DeathAnimation)
+            if (branchStateField?.GetValue(branch) is not AnimState deathState || deathState.Id != DeathAnimation)
             {
                 continue;
             }

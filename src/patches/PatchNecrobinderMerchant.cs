@@ -47,7 +47,7 @@ public static class PatchNecrobinderMerchant
                 GD.Print($"[SELROVIK] Merchant: Applied scale={node2D.Scale} position={node2D.Position}");
             }
 
-            var mega = new MegaSprite((GodotObject)spineSprite);
+            var mega = new MegaSprite(spineSprite);
             string idleAnimation = mega.HasAnimation(MerchantIdleAnimation)
                 ? MerchantIdleAnimation
                 : FallbackIdleAnimation;
